@@ -1,0 +1,390 @@
+namespace coder
+{
+    using global::System;
+    using global::System.Collections;
+    using global::System.ComponentModel;
+    using global::System.Data;
+    using global::System.Drawing;
+    using global::System.IO;
+    using global::System.Runtime.ExceptionServices;
+    using global::System.Runtime.InteropServices;
+    using global::System.Text;
+    using global::System.Windows.Forms;
+
+    public class Form1 : Form
+    {
+        private TextBox originalFile;
+
+        private TextBox codedFile;
+
+        private Label label1;
+
+        private Label label2;
+
+        private TextBox repeatPassword;
+
+        private TextBox password;
+
+        private Label label3;
+
+        private Label label4;
+
+        private Button openButton;
+
+        private Button reloadButton;
+
+        private Button decodeButton;
+
+        private Button codeButton;
+
+        private OpenFileDialog Dialog1;
+
+        /// <summary>
+        /// Required designer variable.
+        /// </summary>
+        private IContainer components;
+
+        private bool openedCoded;
+
+        private int len;
+
+        private int progress;
+
+        public Form1()
+        {
+            bool flag = false;
+            try
+            {
+                this.InitializeComponent();
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                    base.Dispose(true);
+            }
+        }
+
+        private void DisposeComponents()
+        {
+            IContainer container = this.components;
+            if (container != null)
+                container.Dispose();
+            GC.KeepAlive(this);
+        }
+
+        private void InitializeComponent()
+        {
+            originalFile = new TextBox();
+            codedFile = new TextBox();
+            label1 = new Label();
+            label2 = new Label();
+            repeatPassword = new TextBox();
+            password = new TextBox();
+            label3 = new Label();
+            label4 = new Label();
+            openButton = new Button();
+            reloadButton = new Button();
+            decodeButton = new Button();
+            codeButton = new Button();
+            Dialog1 = new OpenFileDialog();
+            SuspendLayout();
+
+            originalFile.Location = new Point(77, 12);
+            originalFile.Name = "originalFile";
+            originalFile.ReadOnly = true;
+            originalFile.Size = new Size(227, 20);
+            originalFile.TabIndex = 0;
+
+            codedFile.Location = new Point(77, 38);
+            codedFile.Name = "codedFile";
+            codedFile.ReadOnly = true;
+            codedFile.Size = new Size(227, 20);
+            codedFile.TabIndex = 1;
+
+            label1.AutoSize = true;
+            label1.Location = new Point(13, 16);
+            label1.Name = "label1";
+            label1.Size = new Size(58, 13);
+            label1.TabIndex = 2;
+            label1.Text = "Original file";
+
+            label2.AutoSize = true;
+            label2.Location = new Point(13, 42);
+            label2.Name = "label2";
+            label2.Size = new Size(54, 13);
+            label2.TabIndex = 3;
+            label2.Text = "Coded file";
+
+            repeatPassword.Location = new Point(108, 92);
+            repeatPassword.Name = "repeatPassword";
+            repeatPassword.PasswordChar = '*';
+            repeatPassword.Size = new Size(196, 20);
+            repeatPassword.TabIndex = 5;
+
+            password.Location = new Point(108, 66);
+            password.Name = "password";
+            password.PasswordChar = '*';
+            password.Size = new Size(196, 20);
+            password.TabIndex = 4;
+
+            label3.AutoSize = true;
+            label3.Location = new Point(12, 69);
+            label3.Name = "label3";
+            label3.Size = new Size(53, 13);
+            label3.TabIndex = 6;
+            label3.Text = "Password";
+
+            label4.AutoSize = true;
+            label4.Location = new Point(12, 95);
+            label4.Name = "label4";
+            label4.Size = new Size(90, 13);
+            label4.TabIndex = 7;
+            label4.Text = "Repeat password";
+
+            openButton.Location = new Point(311, 10);
+            openButton.Name = "openButton";
+            openButton.Size = new Size(75, 23);
+            openButton.TabIndex = 8;
+            openButton.Text = "open";
+            openButton.UseVisualStyleBackColor = true;
+            openButton.Click += new EventHandler(openButton_Click);
+
+            reloadButton.Enabled = false;
+            reloadButton.Location = new Point(311, 36);
+            reloadButton.Name = "reloadButton";
+            reloadButton.Size = new Size(75, 23);
+            reloadButton.TabIndex = 9;
+            reloadButton.Text = "reload";
+            reloadButton.UseVisualStyleBackColor = true;
+            reloadButton.Click += new EventHandler(reloadButton_Click);
+
+            decodeButton.Enabled = false;
+            decodeButton.Location = new Point(311, 90);
+            decodeButton.Name = "decodeButton";
+            decodeButton.Size = new Size(75, 23);
+            decodeButton.TabIndex = 11;
+            decodeButton.Text = "decode";
+            decodeButton.UseVisualStyleBackColor = true;
+            decodeButton.Click += new EventHandler(decodeButton_Click);
+
+            codeButton.Enabled = false;
+            codeButton.Location = new Point(311, 64);
+            codeButton.Name = "codeButton";
+            codeButton.Size = new Size(75, 23);
+            codeButton.TabIndex = 10;
+            codeButton.Text = "code";
+            codeButton.UseVisualStyleBackColor = true;
+            codeButton.Click += new EventHandler(codeButton_Click);
+
+            Dialog1.FileName = "openFileDialog1";
+
+            AutoScaleDimensions = new SizeF(6f, 13f);
+            AutoScaleMode = AutoScaleMode.Font;
+            ClientSize = new Size(392, 124);
+            Controls.Add(decodeButton);
+            Controls.Add(codeButton);
+            Controls.Add(reloadButton);
+            Controls.Add(openButton);
+            Controls.Add(label4);
+            Controls.Add(label3);
+            Controls.Add(repeatPassword);
+            Controls.Add(password);
+            Controls.Add(label2);
+            Controls.Add(label1);
+            Controls.Add(codedFile);
+            Controls.Add(originalFile);
+            FormBorderStyle = FormBorderStyle.FixedSingle;
+            ComponentResourceManager resources = new ComponentResourceManager(typeof(Form1));
+            Icon = (Icon)resources.GetObject("$this.Icon");
+            MaximizeBox = false;
+            Name = "Form1";
+            StartPosition = FormStartPosition.CenterScreen;
+            Load += new EventHandler(Form1_Load);
+            ResumeLayout(false);
+            PerformLayout();
+        }
+
+        private string caption()
+        {
+            return "Binary coder";
+        }
+
+        private void loadPaths()
+        {
+            if (File.Exists(Dialog1.FileName))
+            {
+                string text = Dialog1.FileName.Substring(Dialog1.FileName.Length - 5, 5);
+                string text2;
+                if (text == ".code")
+                {
+                    codedFile.Text = Dialog1.FileName;
+                    text2 = Dialog1.FileName.Substring(0, Dialog1.FileName.Length - 5);
+                    if (File.Exists(text2))
+                        originalFile.Text = text2;
+                }
+                else
+                {
+                    originalFile.Text = Dialog1.FileName;
+                    text2 = Dialog1.FileName + ".code";
+                    if (File.Exists(text2))
+                        codedFile.Text = text2;
+                }
+                reloadButton.Enabled = true;
+                codeButton.Enabled = originalFile.Text != "";
+                decodeButton.Enabled = codedFile.Text != "";
+            }
+            GC.KeepAlive(this);
+        }
+
+        private void openButton_Click(object sender, EventArgs e)
+        {
+            reloadButton.Enabled = false;
+            codeButton.Enabled = false;
+            decodeButton.Enabled = false;
+            originalFile.Text = "";
+            codedFile.Text = "";
+            Dialog1.FileName = "";
+            Dialog1.ShowDialog();
+            loadPaths();
+        }
+
+        private void reloadButton_Click(object sender, EventArgs e)
+        {
+            loadPaths();
+        }
+
+        private void codeButton_Click(object sender, EventArgs e)
+        {
+            code(coded: false);
+        }
+
+        private void decodeButton_Click(object sender, EventArgs e)
+        {
+            code(coded: true);
+        }
+
+        private byte[] code(byte[] file, byte[] password)
+        {
+            int num;
+            int num2;
+            byte[] array;
+            int num3;
+
+            int num4 = progress;
+            int num5 = num4 * 100 / len;
+            progress = num4 + 1;
+            Text = caption() + ": progress - " + Convert.ToString(num5) + "%";
+            if (password.Length == 1)
+            {
+                GC.KeepAlive(this);
+                return file;
+            }
+            num = 0;
+            while (num < file.Length)
+            {
+                file[num] = (byte)(password[num % password.Length] ^ file[num]);
+                num = num + 1;
+            }
+            array = new byte[password.Length - 1];
+            num2 = 0;
+            while (num2 < array.Length)
+            {
+                num3 = num2 + 1;
+                array[num2] = (byte)(password[num3] ^ password[num2]);
+                num2 = num3;
+            }
+            return code(file, array);
+        }
+
+        private int code(bool coded)
+        {
+            if (password.Text.Length == 0 && MessageBox.Show("Continue with empty paswword?", "empty password", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1) == DialogResult.No)
+            {
+                GC.KeepAlive(this);
+                return -1;
+            }
+            if (password.Text != repeatPassword.Text)
+            {
+                MessageBox.Show("Passwords must match", "Invalid password", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
+                GC.KeepAlive(this);
+                return -2;
+            }
+            codeButton.Enabled = false;
+            decodeButton.Enabled = false;
+            byte[] array;
+            byte[] result;
+
+            string text4;
+            string text5;
+
+            if (coded)
+            {
+                text5 = codedFile.Text;
+                text4 = text5.Substring(0, text5.Length - 5);
+            }
+            else
+            {
+                text5 = originalFile.Text;
+                text4 = text5 + ".code";
+            }
+            FileStream fileStream = File.Open(text5, FileMode.Open);
+            FileStream fileStream2 = File.Open(text4, FileMode.Create);
+            result = new byte[(int)fileStream.Length];
+            string text6 = Convert.ToString(password.Text.Length);
+            string text7 = Convert.ToString(fileStream.Length);
+            int num2 = text7.Length + password.Text.Length;
+            array = new byte[text6.Length + num2];
+            int num4 = 0;
+            while (num4 < array.Length)
+            {
+                if (num4 < password.Text.Length)
+                {
+                    array[num4] = (byte)password.Text[num4];
+                }
+                else if (num4 < password.Text.Length + text6.Length)
+                {
+                    array[num4] = (byte)text6[num4 - password.Text.Length];
+                }
+                else
+                {
+                    array[num4] = (byte)text7[num4 - password.Text.Length - text6.Length];
+                }
+                num4 = num4 + 1;
+            }
+            fileStream.Read(result, 0, result.Length);
+            progress = 0;
+            len = array.Length - 1;
+            code(result, array);
+            fileStream2.Write(result, 0, result.Length);
+            fileStream.Close();
+            fileStream2.Close();
+            loadPaths();
+            return 0;
+        }
+
+        private void Form1_Load(object sender, EventArgs e)
+        {
+            Text = caption();
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose(
+            [MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    this.DisposeComponents();
+                    return;
+                }
+                finally
+                {
+                    base.Dispose(disposing);
+                }
+            }
+            base.Dispose(disposing);
+        }
+    }
+}
