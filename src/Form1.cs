@@ -328,38 +328,48 @@ namespace coder
                 text5 = originalFile.Text;
                 text4 = text5 + ".code";
             }
-            FileStream fileStream = File.Open(text5, FileMode.Open);
-            FileStream fileStream2 = File.Open(text4, FileMode.Create);
-            result = new byte[(int)fileStream.Length];
-            string text6 = Convert.ToString(password.Text.Length);
-            string text7 = Convert.ToString(fileStream.Length);
-            int num2 = text7.Length + password.Text.Length;
-            array = new byte[text6.Length + num2];
-            int num4 = 0;
-            while (num4 < array.Length)
+            FileStream fileStream = null;
+            FileStream fileStream2 = null;
+            try
             {
-                if (num4 < password.Text.Length)
+                fileStream = File.Open(text5, FileMode.Open, FileAccess.Read);
+                fileStream2 = File.Open(text4, FileMode.Create);
+                result = new byte[(int)fileStream.Length];
+                string text6 = Convert.ToString(password.Text.Length);
+                string text7 = Convert.ToString(fileStream.Length);
+                int num2 = text7.Length + password.Text.Length;
+                array = new byte[text6.Length + num2];
+                int num4 = 0;
+                while (num4 < array.Length)
                 {
-                    array[num4] = (byte)password.Text[num4];
+                    if (num4 < password.Text.Length)
+                    {
+                        array[num4] = (byte)password.Text[num4];
+                    }
+                    else if (num4 < password.Text.Length + text6.Length)
+                    {
+                        array[num4] = (byte)text6[num4 - password.Text.Length];
+                    }
+                    else
+                    {
+                        array[num4] = (byte)text7[num4 - password.Text.Length - text6.Length];
+                    }
+                    num4 = num4 + 1;
                 }
-                else if (num4 < password.Text.Length + text6.Length)
-                {
-                    array[num4] = (byte)text6[num4 - password.Text.Length];
-                }
-                else
-                {
-                    array[num4] = (byte)text7[num4 - password.Text.Length - text6.Length];
-                }
-                num4 = num4 + 1;
+                fileStream.Read(result, 0, result.Length);
+                progress = 0;
+                len = array.Length - 1;
+                code(result, array);
+                fileStream2.Write(result, 0, result.Length);
             }
-            fileStream.Read(result, 0, result.Length);
-            progress = 0;
-            len = array.Length - 1;
-            code(result, array);
-            fileStream2.Write(result, 0, result.Length);
-            fileStream.Close();
-            fileStream2.Close();
-            loadPaths();
+            finally
+            {
+                if (fileStream != null)
+                    fileStream.Close();
+                if (fileStream2 != null)
+                    fileStream2.Close();
+                loadPaths();
+            }
             return 0;
         }
 

@@ -108,6 +108,7 @@ namespace coder.Tests
         {
             byte[] bytes = Enumerable.Range(0, 300).Select(i => (byte)i).ToArray();
             string original = MakeFile("b.bin", bytes);
+            File.SetAttributes(original, FileAttributes.ReadOnly);
             Open(original);
             SetPasswords("secret", "secret");
 
