@@ -6,8 +6,6 @@ namespace coder
     using global::System.Data;
     using global::System.Drawing;
     using global::System.IO;
-    using global::System.Runtime.ExceptionServices;
-    using global::System.Runtime.InteropServices;
     using global::System.Text;
     using global::System.Windows.Forms;
 
@@ -67,10 +65,8 @@ namespace coder
 
         private void DisposeComponents()
         {
-            IContainer container = this.components;
-            if (container != null)
-                container.Dispose();
-            GC.KeepAlive(this);
+            if (components != null)
+                components.Dispose();
         }
 
         private void InitializeComponent()
@@ -234,7 +230,6 @@ namespace coder
                 codeButton.Enabled = originalFile.Text != "";
                 decodeButton.Enabled = codedFile.Text != "";
             }
-            GC.KeepAlive(this);
         }
 
         private void openButton_Click(object sender, EventArgs e)
@@ -276,10 +271,7 @@ namespace coder
             progress = num4 + 1;
             Text = caption() + ": progress - " + Convert.ToString(num5) + "%";
             if (password.Length == 1)
-            {
-                GC.KeepAlive(this);
                 return file;
-            }
             num = 0;
             while (num < file.Length)
             {
@@ -300,14 +292,10 @@ namespace coder
         private int code(bool coded)
         {
             if (password.Text.Length == 0 && MessageBox.Show("Continue with empty paswword?", "empty password", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1) == DialogResult.No)
-            {
-                GC.KeepAlive(this);
                 return -1;
-            }
             if (password.Text != repeatPassword.Text)
             {
                 MessageBox.Show("Passwords must match", "Invalid password", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
-                GC.KeepAlive(this);
                 return -2;
             }
             codeButton.Enabled = false;
@@ -378,9 +366,7 @@ namespace coder
             Text = caption();
         }
 
-        [HandleProcessCorruptedStateExceptions]
-        protected override void Dispose(
-            [MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing)
             {
