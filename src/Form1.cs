@@ -35,7 +35,7 @@ namespace coder
 
         private Button codeButton;
 
-        private OpenFileDialog Dialog1;
+        private OpenFileDialog openFileDialog1;
 
         /// <summary>
         /// Required designer variable.
@@ -83,7 +83,7 @@ namespace coder
             reloadButton = new Button();
             decodeButton = new Button();
             codeButton = new Button();
-            Dialog1 = new OpenFileDialog();
+            openFileDialog1 = new OpenFileDialog();
             SuspendLayout();
 
             originalFile.Location = new Point(77, 12);
@@ -173,7 +173,7 @@ namespace coder
             codeButton.UseVisualStyleBackColor = true;
             codeButton.Click += new EventHandler(codeButton_Click);
 
-            Dialog1.FileName = "openFileDialog1";
+            openFileDialog1.FileName = "openFileDialog1";
 
             AutoScaleDimensions = new SizeF(6f, 13f);
             AutoScaleMode = AutoScaleMode.Font;
@@ -208,21 +208,21 @@ namespace coder
 
         private void loadPaths()
         {
-            if (File.Exists(Dialog1.FileName))
+            if (File.Exists(openFileDialog1.FileName))
             {
-                string text = Dialog1.FileName.Substring(Dialog1.FileName.Length - 5, 5);
+                string text = openFileDialog1.FileName.Substring(openFileDialog1.FileName.Length - 5, 5);
                 string text2;
                 if (text == ".code")
                 {
-                    codedFile.Text = Dialog1.FileName;
-                    text2 = Dialog1.FileName.Substring(0, Dialog1.FileName.Length - 5);
+                    codedFile.Text = openFileDialog1.FileName;
+                    text2 = openFileDialog1.FileName.Substring(0, openFileDialog1.FileName.Length - 5);
                     if (File.Exists(text2))
                         originalFile.Text = text2;
                 }
                 else
                 {
-                    originalFile.Text = Dialog1.FileName;
-                    text2 = Dialog1.FileName + ".code";
+                    originalFile.Text = openFileDialog1.FileName;
+                    text2 = openFileDialog1.FileName + ".code";
                     if (File.Exists(text2))
                         codedFile.Text = text2;
                 }
@@ -239,8 +239,8 @@ namespace coder
             decodeButton.Enabled = false;
             originalFile.Text = "";
             codedFile.Text = "";
-            Dialog1.FileName = "";
-            Dialog1.ShowDialog();
+            openFileDialog1.FileName = "";
+            openFileDialog1.ShowDialog();
             loadPaths();
         }
 

@@ -67,7 +67,7 @@ namespace coder.Tests
         // The user picks path in the open button's dialog.
         private void Open(string path)
         {
-            OpenFileDialog dialog = (OpenFileDialog)typeof(Form1).GetField("Dialog1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+            OpenFileDialog dialog = (OpenFileDialog)typeof(Form1).GetField("openFileDialog1", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
             Click("openButton", box =>
             {
                 dialog.FileName = path;
