@@ -210,21 +210,21 @@ namespace coder
         {
             if (File.Exists(openFileDialog1.FileName))
             {
-                string text = openFileDialog1.FileName.Substring(openFileDialog1.FileName.Length - 5, 5);
-                string text2;
-                if (text == ".code")
+                string ending = openFileDialog1.FileName.Substring(openFileDialog1.FileName.Length - 5, 5);
+                string pairedPath;
+                if (ending == ".code")
                 {
                     codedFile.Text = openFileDialog1.FileName;
-                    text2 = openFileDialog1.FileName.Substring(0, openFileDialog1.FileName.Length - 5);
-                    if (File.Exists(text2))
-                        originalFile.Text = text2;
+                    pairedPath = openFileDialog1.FileName.Substring(0, openFileDialog1.FileName.Length - 5);
+                    if (File.Exists(pairedPath))
+                        originalFile.Text = pairedPath;
                 }
                 else
                 {
                     originalFile.Text = openFileDialog1.FileName;
-                    text2 = openFileDialog1.FileName + ".code";
-                    if (File.Exists(text2))
-                        codedFile.Text = text2;
+                    pairedPath = openFileDialog1.FileName + ".code";
+                    if (File.Exists(pairedPath))
+                        codedFile.Text = pairedPath;
                 }
                 reloadButton.Enabled = true;
                 codeButton.Enabled = originalFile.Text != "";
@@ -261,32 +261,25 @@ namespace coder
 
         private byte[] code(byte[] file, byte[] password)
         {
-            int num;
-            int num2;
-            byte[] array;
-            int num3;
-
-            int num4 = progress;
-            int num5 = num4 * 100 / len;
-            progress = num4 + 1;
-            Text = caption() + ": progress - " + Convert.ToString(num5) + "%";
+            int percent = progress * 100 / len;
+            progress = progress + 1;
+            Text = caption() + ": progress - " + Convert.ToString(percent) + "%";
             if (password.Length == 1)
                 return file;
-            num = 0;
-            while (num < file.Length)
+            int i = 0;
+            while (i < file.Length)
             {
-                file[num] = (byte)(password[num % password.Length] ^ file[num]);
-                num = num + 1;
+                file[i] = (byte)(password[i % password.Length] ^ file[i]);
+                i = i + 1;
             }
-            array = new byte[password.Length - 1];
-            num2 = 0;
-            while (num2 < array.Length)
+            byte[] nextPassword = new byte[password.Length - 1];
+            int j = 0;
+            while (j < nextPassword.Length)
             {
-                num3 = num2 + 1;
-                array[num2] = (byte)(password[num3] ^ password[num2]);
-                num2 = num3;
+                nextPassword[j] = (byte)(password[j + 1] ^ password[j]);
+                j = j + 1;
             }
-            return code(file, array);
+            return code(file, nextPassword);
         }
 
         private int code(bool coded)
