@@ -265,7 +265,9 @@ namespace coder
             progress = progress + 1;
             Text = caption() + ": progress - " + Convert.ToString(percent) + "%";
             if (password.Length == 1)
+            {
                 return file;
+            }
             int i = 0;
             while (i < file.Length)
             {
@@ -285,7 +287,9 @@ namespace coder
         private int code(bool coded)
         {
             if (password.Text.Length == 0 && MessageBox.Show("Continue with empty paswword?", "empty password", MessageBoxButtons.YesNo, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1) == DialogResult.No)
+            {
                 return -1;
+            }
             if (password.Text != repeatPassword.Text)
             {
                 MessageBox.Show("Passwords must match", "Invalid password", MessageBoxButtons.OK, MessageBoxIcon.Hand, MessageBoxDefaultButton.Button1);
@@ -293,62 +297,57 @@ namespace coder
             }
             codeButton.Enabled = false;
             decodeButton.Enabled = false;
-            byte[] array;
-            byte[] result;
-
-            string text4;
-            string text5;
-
+            string sourcePath;
+            string targetPath;
             if (coded)
             {
-                text5 = codedFile.Text;
-                text4 = text5.Substring(0, text5.Length - 5);
+                sourcePath = codedFile.Text;
+                targetPath = sourcePath.Substring(0, sourcePath.Length - 5);
             }
             else
             {
-                text5 = originalFile.Text;
-                text4 = text5 + ".code";
+                sourcePath = originalFile.Text;
+                targetPath = sourcePath + ".code";
             }
-            FileStream fileStream = null;
-            FileStream fileStream2 = null;
+            FileStream source = null;
+            FileStream target = null;
             try
             {
-                fileStream = File.Open(text5, FileMode.Open, FileAccess.Read);
-                fileStream2 = File.Open(text4, FileMode.Create);
-                result = new byte[(int)fileStream.Length];
-                string text6 = Convert.ToString(password.Text.Length);
-                string text7 = Convert.ToString(fileStream.Length);
-                int num2 = text7.Length + password.Text.Length;
-                array = new byte[text6.Length + num2];
-                int num4 = 0;
-                while (num4 < array.Length)
+                source = File.Open(sourcePath, FileMode.Open, FileAccess.Read);
+                target = File.Open(targetPath, FileMode.Create);
+                byte[] bytes = new byte[(int)source.Length];
+                string passwordLength = Convert.ToString(password.Text.Length);
+                string fileLength = Convert.ToString(source.Length);
+                byte[] key = new byte[password.Text.Length + passwordLength.Length + fileLength.Length];
+                int i = 0;
+                while (i < key.Length)
                 {
-                    if (num4 < password.Text.Length)
+                    if (i < password.Text.Length)
                     {
-                        array[num4] = (byte)password.Text[num4];
+                        key[i] = (byte)password.Text[i];
                     }
-                    else if (num4 < password.Text.Length + text6.Length)
+                    else if (i < password.Text.Length + passwordLength.Length)
                     {
-                        array[num4] = (byte)text6[num4 - password.Text.Length];
+                        key[i] = (byte)passwordLength[i - password.Text.Length];
                     }
                     else
                     {
-                        array[num4] = (byte)text7[num4 - password.Text.Length - text6.Length];
+                        key[i] = (byte)fileLength[i - password.Text.Length - passwordLength.Length];
                     }
-                    num4 = num4 + 1;
+                    i = i + 1;
                 }
-                fileStream.Read(result, 0, result.Length);
+                source.Read(bytes, 0, bytes.Length);
                 progress = 0;
-                len = array.Length - 1;
-                code(result, array);
-                fileStream2.Write(result, 0, result.Length);
+                len = key.Length - 1;
+                code(bytes, key);
+                target.Write(bytes, 0, bytes.Length);
             }
             finally
             {
-                if (fileStream != null)
-                    fileStream.Close();
-                if (fileStream2 != null)
-                    fileStream2.Close();
+                if (source != null)
+                    source.Close();
+                if (target != null)
+                    target.Close();
                 loadPaths();
             }
             return 0;
